@@ -58,13 +58,15 @@ namespace KBiMovsoBD
         
         /// <summary>
         /// Saves both values for later reconnects and opens a new channel; the channel held before
-        /// is replaced without being closed.
+        /// is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
                 com = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(valueA, valueB).Channel;
 
         }
@@ -76,9 +78,10 @@ namespace KBiMovsoBD
         
 
         /// <summary>
-        /// On a CommunicationException or TimeoutException it logs in again and retries once; any
-        /// failure in the retry reaches the COM caller unwrapped. A null result becomes DBNull so
-        /// the COM side gets a variant it can test.
+        /// On a CommunicationException it logs in again and retries once; any failure in the retry
+        /// reaches the COM caller unwrapped. A timeout is not retried, as the server may have
+        /// applied the delta. A null result becomes DBNull so the COM side gets a variant it can
+        /// test.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -102,14 +105,9 @@ namespace KBiMovsoBD
                 else
                     return xResult;
             }
-            catch (TimeoutException )
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                xResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (xResult == null)
-                    return DBNull.Value;
-                else
-                    return xResult;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -549,8 +547,8 @@ namespace KBiMovsoBD
         }
    
         /// <summary>
-        /// Retries once after logging in again on a dropped connection or a timeout; pDataIN must
-        /// be an object[] on both attempts.
+        /// Retries once after logging in again on a dropped connection, but not on a timeout, as
+        /// the statement may have run; pDataIN must be an object[] on both attempts.
         /// </summary>
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -582,14 +580,9 @@ namespace KBiMovsoBD
                 pDataOUT = (object)data_out1;
                 return (Int32)aux1;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-
-                par_data_in1 = (object[])pDataIN;
-                aux1 = com.EjecutarSQL(par_data_in1, out data_out1, out pStError);
-                pDataOUT = (object)data_out1;
-                return (Int32)aux1;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

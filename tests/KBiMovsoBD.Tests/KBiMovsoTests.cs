@@ -211,7 +211,7 @@ namespace KBiMovsoBD.Tests
         }
 
         [Fact]
-        public void After_a_restart_AS_GetRecords_and_EjecutarSQL_log_in_again_and_retry()
+        public void After_a_restart_AS_GetRecords_logs_in_again_and_retries()
         {
             Login();
             RestartHost();
@@ -219,20 +219,29 @@ namespace KBiMovsoBD.Tests
             object parameters = new object[] { "a" };
             object ownerData = "o";
             Assert.Equal("ana AS_GetRecords prov 5 1 select ['a'] o", server.AS_GetRecords("prov", 5, out recsOut, 1, "select", ref parameters, ref ownerData));
-            RestartHost();
-            object dataOut;
-            string error;
-            Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-            Assert.Equal(new object[] { "ana ran select 1" }, (object[])dataOut);
         }
 
+        // Under Mono the first call on the old channel after a restart times out at once.
         [Fact]
-        public void After_a_restart_AS_DataRequest_raises_session_expired()
+        public void After_a_timeout_AS_DataRequest_AS_ApplyUpdates_and_EjecutarSQL_raise_session_expired_and_are_not_sent_again()
         {
-            Login();
-            RestartHost();
-            COMException ex = Assert.Throws<COMException>(() => server.AS_DataRequest("prov", DBNull.Value));
-            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            Action<Action> afterRestart = call =>
+            {
+                server.Set_Appserver(baseAddress, "KBiMovsoWCF");
+                Login();
+                RestartHost();
+                COMException ex = Assert.Throws<COMException>(() => call());
+                Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            };
+            int errorCount;
+            object ownerData = "o";
+            afterRestart(() => server.AS_DataRequest("prov", DBNull.Value));
+            afterRestart(() => server.AS_ApplyUpdates("prov", "delta", 3, out errorCount, ref ownerData));
+            object dataOut;
+            string error;
+            afterRestart(() => server.EjecutarSQL(new object[] { "update t" }, out dataOut, out error));
+            Assert.DoesNotContain("AS_ApplyUpdates", log.ToString());
+            Assert.DoesNotContain("EjecutarSQL", log.ToString());
         }
 
         [Fact]
