@@ -12,7 +12,7 @@ namespace KBiMovsoBD
     [Guid("BC27F1CE-533C-4F29-AD22-56D0E1C9BFB4")]
     public interface IKBiMovso
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string baseAddress, string serviceName);
         /// <summary>
         /// Returns 1 when the server rejects the login; on a transport failure it returns 0 and
         /// puts the message in p_txtError.

@@ -28,8 +28,8 @@ namespace KBiMovsoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_baseAddress;
+        private string g_serviceName;
         /// <summary>
         /// Appended to the exception type name when a timeout or lost connection is not retried, so
         /// the client shows the session-expired text instead of the transport message.
@@ -47,7 +47,7 @@ namespace KBiMovsoBD
         {
             // The old channel may be faulted, and a faulted WCF channel cannot be reused, so a new
             // one is built before logging in.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_baseAddress, g_serviceName);
             // ProgramLogin returns 0 without throwing when the connection fails again, so a second
             // transport failure shows up on the retry call that follows, not here.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -60,14 +60,14 @@ namespace KBiMovsoBD
         /// Saves both values for later reconnects and opens a new channel; the channel held before
         /// is aborted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string baseAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_baseAddress = baseAddress;
+            g_serviceName = serviceName;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
-                com = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(valueA, valueB).Channel;
+                com = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(baseAddress, serviceName).Channel;
 
         }
 
