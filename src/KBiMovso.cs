@@ -7,7 +7,7 @@ using System.ServiceModel;
 namespace KBiMovsoBD
 {
     /// <summary>
-    /// COM-facing bridge that forwards each call to the WCF channel in com and turns every failure
+    /// COM-facing bridge that forwards each call to the WCF channel and turns every failure
     /// into a COMException, since COM clients cannot catch .NET exception types.
     /// </summary>
     [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual)]
@@ -19,7 +19,7 @@ namespace KBiMovsoBD
         /// Null until Set_Appserver runs; every forwarding method calls through it, so clients must
         /// call Set_Appserver before anything else.
         /// </summary>
-        IKBiMovsoWCF com;
+        IKBiMovsoWCF channel;
 
         /// <summary>
         /// Last login payload, kept so InicializaServer can log in again with the same data after a
@@ -65,9 +65,9 @@ namespace KBiMovsoBD
             g_baseAddress = baseAddress;
             g_serviceName = serviceName;
 
-            if (com != null)
-                ((IClientChannel)com).Abort();
-                com = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(baseAddress, serviceName).Channel;
+            if (channel != null)
+                ((IClientChannel)channel).Abort();
+                channel = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(baseAddress, serviceName).Channel;
 
         }
 
@@ -88,7 +88,7 @@ namespace KBiMovsoBD
             object xResult;
             try
             {
-                xResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                xResult = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (xResult == null) return DBNull.Value;
                 else return xResult;
             }
@@ -99,7 +99,7 @@ namespace KBiMovsoBD
             catch (CommunicationException )
             {
                 InicializaServer();
-                xResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                xResult = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (xResult == null)
                     return DBNull.Value;
                 else
@@ -138,7 +138,7 @@ namespace KBiMovsoBD
             try
             {
                 object xResult;
-                xResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 // Params is cleared after the call; any values the service returns in xParams are
                 // not passed back to the caller.
                 Params = "";
@@ -153,7 +153,7 @@ namespace KBiMovsoBD
                 InicializaServer();
                 object xResult;
 
-                xResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 Params = "";
 
                 return xResult;
@@ -162,7 +162,7 @@ namespace KBiMovsoBD
             {
                 InicializaServer();
                 object xResult;
-                xResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 Params = "";
 
                 return xResult;
@@ -193,7 +193,7 @@ namespace KBiMovsoBD
 
             try
             {
-                return com.AS_DataRequest(ProviderName, xData);
+                return channel.AS_DataRequest(ProviderName, xData);
             }
             catch (FaultException ex)
             {
@@ -202,7 +202,7 @@ namespace KBiMovsoBD
             catch (CommunicationException )
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, xData);
+                return channel.AS_DataRequest(ProviderName, xData);
             }
             catch (TimeoutException ex)
             {
@@ -218,7 +218,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -227,7 +227,7 @@ namespace KBiMovsoBD
             catch (CommunicationException )
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -243,7 +243,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -252,7 +252,7 @@ namespace KBiMovsoBD
             catch (CommunicationException )
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -268,7 +268,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -278,7 +278,7 @@ namespace KBiMovsoBD
             {
                 InicializaServer();
 
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -297,7 +297,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
 
             }
             catch (FaultException ex)
@@ -334,7 +334,7 @@ namespace KBiMovsoBD
                 object[] par_data_in = (object[])p_data_in;
                 object[] data_out;
 
-                int aux = com.ProgramLogin(par_data_in, out data_out, out p_txtError);
+                int aux = channel.ProgramLogin(par_data_in, out data_out, out p_txtError);
 
                 p_data_out = (object)data_out;
 
@@ -386,7 +386,7 @@ namespace KBiMovsoBD
             try
             {
                 object[] data_out;
-                int aux = com.Generic(par_data_in, out data_out);
+                int aux = channel.Generic(par_data_in, out data_out);
 
                 pDataOUT = (object)data_out;
                 return (Int32)aux;
@@ -417,7 +417,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -441,7 +441,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -468,7 +468,7 @@ namespace KBiMovsoBD
                 object[] par_data_in = (object[])pArrPrograma; ;
                 object[] data_out;
 
-                com.BuscarPathProgramaArreglo(par_data_in, pStParams, pStTipUsua, pStCodUsua, out data_out);
+                channel.BuscarPathProgramaArreglo(par_data_in, pStParams, pStTipUsua, pStCodUsua, out data_out);
 
                 pDataOUT = (object)data_out;
             }
@@ -497,7 +497,7 @@ namespace KBiMovsoBD
             {
                 object[] par_data_in = (object[])pDataIN;
 
-                int aux = com.GenerarRMT(par_data_in);
+                int aux = channel.GenerarRMT(par_data_in);
 
 
                 return (Int32)aux;
@@ -526,7 +526,7 @@ namespace KBiMovsoBD
             try
             {
                 object[] par_data_in = (object[])pDataIN;
-                com.AsignaEmpresa(par_data_in);
+                channel.AsignaEmpresa(par_data_in);
             }
             catch (FaultException ex)
             {
@@ -563,7 +563,7 @@ namespace KBiMovsoBD
             try
             {
                 par_data_in = (object[])pDataIN;
-                aux = com.EjecutarSQL(par_data_in, out data_out, out pStError);
+                aux = channel.EjecutarSQL(par_data_in, out data_out, out pStError);
                 pDataOUT = (object)data_out;
                 return (Int32)aux;
             }
@@ -576,7 +576,7 @@ namespace KBiMovsoBD
                 InicializaServer();
 
                 par_data_in1 = (object[])pDataIN;
-                aux1 = com.EjecutarSQL(par_data_in1, out data_out1, out pStError);
+                aux1 = channel.EjecutarSQL(par_data_in1, out data_out1, out pStError);
                 pDataOUT = (object)data_out1;
                 return (Int32)aux1;
             }
@@ -597,15 +597,15 @@ namespace KBiMovsoBD
         {
             // A faulted channel throws on Close, so it has to be aborted; any other state is
             // closed normally.
-            if (com != null)
+            if (channel != null)
             {
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)com).Abort();
+                    ((IClientChannel)channel).Abort();
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)channel).Close();
                 }
             }
         }
