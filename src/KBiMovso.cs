@@ -1,5 +1,4 @@
 using System;
-using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using KBiMovsoBD.ServiceReference;
 using System.ServiceModel;
@@ -137,8 +136,7 @@ namespace KBiMovsoBD
             }
             try
             {
-                object xResult;
-                xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                object xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 // Params is cleared after the call; any values the service returns in xParams are
                 // not passed back to the caller.
                 Params = "";
@@ -331,14 +329,13 @@ namespace KBiMovsoBD
 
                 // p_data_in must be an object[]; anything else is raised as a COMException through
                 // the last catch.
-                object[] par_data_in = (object[])p_data_in;
                 object[] data_out;
 
-                int aux = channel.ProgramLogin(par_data_in, out data_out, out p_txtError);
+                int aux = channel.ProgramLogin((object[])p_data_in, out data_out, out p_txtError);
 
-                p_data_out = (object)data_out;
+                p_data_out = data_out;
 
-                return (Int32)aux;
+                return aux;
             }
             catch (FaultException ex)
             {
@@ -348,16 +345,16 @@ namespace KBiMovsoBD
             {
                 // Returning 0 here means InicializaServer does not throw, and its caller goes
                 // straight to the retry.
-                p_data_out = (Object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
-                return (Int32)0;
+                return 0;
             }
             catch (TimeoutException ex)
             {
 
-                p_data_out = (Object)0;
-                p_txtError = (String)ex.Message;
-                return (Int32)0;
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
             }
             catch (Exception ex)
             {
@@ -388,8 +385,8 @@ namespace KBiMovsoBD
                 object[] data_out;
                 int aux = channel.Generic(par_data_in, out data_out);
 
-                pDataOUT = (object)data_out;
-                return (Int32)aux;
+                pDataOUT = data_out;
+                return aux;
             }
             catch (FaultException ex)
             {
@@ -465,12 +462,11 @@ namespace KBiMovsoBD
         {
             try
             {
-                object[] par_data_in = (object[])pArrPrograma; ;
                 object[] data_out;
 
-                channel.BuscarPathProgramaArreglo(par_data_in, pStParams, pStTipUsua, pStCodUsua, out data_out);
+                channel.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data_out);
 
-                pDataOUT = (object)data_out;
+                pDataOUT = data_out;
             }
             catch (FaultException ex)
             {
@@ -495,12 +491,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                object[] par_data_in = (object[])pDataIN;
-
-                int aux = channel.GenerarRMT(par_data_in);
-
-
-                return (Int32)aux;
+                return channel.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -525,8 +516,7 @@ namespace KBiMovsoBD
         {
             try
             {
-                object[] par_data_in = (object[])pDataIN;
-                channel.AsignaEmpresa(par_data_in);
+                channel.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -552,20 +542,14 @@ namespace KBiMovsoBD
         /// </summary>
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] par_data_in;
             object[] data_out;
             int aux;
 
-            object[] par_data_in1;
-            object[] data_out1;
-            int aux1;
-
             try
             {
-                par_data_in = (object[])pDataIN;
-                aux = channel.EjecutarSQL(par_data_in, out data_out, out pStError);
-                pDataOUT = (object)data_out;
-                return (Int32)aux;
+                aux = channel.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                pDataOUT = data_out;
+                return aux;
             }
             catch (FaultException ex)
             {
@@ -575,10 +559,9 @@ namespace KBiMovsoBD
             {
                 InicializaServer();
 
-                par_data_in1 = (object[])pDataIN;
-                aux1 = channel.EjecutarSQL(par_data_in1, out data_out1, out pStError);
-                pDataOUT = (object)data_out1;
-                return (Int32)aux1;
+                aux = channel.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                pDataOUT = data_out;
+                return aux;
             }
             catch (TimeoutException ex)
             {
