@@ -125,9 +125,7 @@ namespace KBiMovsoBD
             if (Params is DBNull) Params = "";
             object[] xParams;
 
-            // The DBNull test can never be true, because DBNull Params was already replaced by ""
-            // above.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 xParams = (object[])Params;
             else
             {
