@@ -134,7 +134,8 @@ namespace KBiMovsoBD
             }
             try
             {
-                object xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                object xResult;
+                xResult = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 // Params is cleared after the call; any values the service returns in xParams are
                 // not passed back to the caller.
                 Params = "";
