@@ -66,7 +66,7 @@ namespace KBiMovsoBD
 
             if (channel != null)
                 ((IClientChannel)channel).Abort();
-                channel = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(baseAddress, serviceName).Channel;
+            channel = new KactusDiscovery.ServiceWrapper<IKBiMovsoWCF>(baseAddress, serviceName).Channel;
 
         }
 
